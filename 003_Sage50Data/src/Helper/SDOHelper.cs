@@ -25,7 +25,7 @@ namespace Sage50.Data.Helper
         /// <summary>
         /// Returns the raw field value as an object; callers convert it with Convert.To* or a cast.
         /// </summary>
-        public static Object Read(Object oObject, String fname)
+        public static dynamic Read(Object oObject, String fname)
         {
             Object ofName = (Object)fname; return
                         ((SageDataObject320.Fields)oObject.GetType().InvokeMember(

@@ -9,7 +9,7 @@ namespace Sage50.Data.Implementation
         /// <summary>
         /// Each repository instance creates its own COM engine.
         /// </summary>
-        public SDOEngine SageEngine = (SDOEngine)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2CCBA24E-16DD-4F45-9DA9-C32AD42DF091")));
+        public SDOEngine SageEngine = new SDOEngine();
         public WorkSpace SageWorkSpace; 
         public bool isSageConnected;
 

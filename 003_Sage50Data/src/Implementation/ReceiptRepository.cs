@@ -31,7 +31,7 @@ namespace Sage50.Data.Implementation
                     Console.WriteLine("Connected!");
                     // The engine object and the next two objects are created but never read in
                     // this method.
-                    dynamic SDOEngine = (SageDataObject320.SDOEngine)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2CCBA24E-16DD-4F45-9DA9-C32AD42DF091")));
+                    dynamic SDOEngine = new SageDataObject320.SDOEngine();
                     TransactionPost myTrans = (TransactionPost)SageWorkSpace.CreateObject("TransactionPost");
                     InvoiceRecord myInv = (InvoiceRecord)SageWorkSpace.CreateObject("InvoiceRecord");
 
@@ -154,7 +154,7 @@ namespace Sage50.Data.Implementation
                 if (ConnectSage(userName, pass))
                 {
                     Console.WriteLine("Connected!");
-                    dynamic SDOEngine = (SageDataObject320.SDOEngine)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2CCBA24E-16DD-4F45-9DA9-C32AD42DF091")));
+                    dynamic SDOEngine = new SageDataObject320.SDOEngine();
                     TransactionPost myTrans = (TransactionPost)SageWorkSpace.CreateObject("TransactionPost");
                     InvoiceRecord myInv = (InvoiceRecord)SageWorkSpace.CreateObject("InvoiceRecord");
 

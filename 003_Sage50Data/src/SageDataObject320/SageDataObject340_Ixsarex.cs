@@ -38,6 +38,6 @@ namespace SageDataObject320
         /// Member order fixes the numeric values, starting at zero, so inserting or reordering
         /// members changes the value sent to COM.
         /// </summary>
-        sdoProductInvoice, sdoSopInvoice, sdoServiceInvoice, sdoProductCredit, sdoServiceCredit, sdoProductProforma, sdoProductQuotation, sdoServiceProforma, sdoServiceQuotation, sdoSopQuote, sdoPopQuote, sdoSopProforma, sdoPopProforma
+        sdoProductInvoice, sdoSopInvoice, sdoServiceInvoice, sdoProductCredit, sdoServiceCredit, sdoProductProforma, sdoProductQuotation, sdoServiceProforma, sdoServiceQuotation, sdoSopQuote, sdoPopQuote, sdoSopProforma, sdoPopProforma, sopInvoice, sopCreditNote
     }
 }
