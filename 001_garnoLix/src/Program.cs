@@ -44,7 +44,11 @@ namespace garnoLix
                 // Deserializing a file containing only null yields null, hence the null checks
                 // below.
                 EzConfigClass configData = Newtonsoft.Json.JsonConvert.DeserializeObject<EzConfigClass>(System.IO.File.ReadAllText(configFilePath));
-                ConfigurationManager.AppSettings["SageDataPath"] = configData?.SageDataPath ?? "";
+                Configuration exeConfig = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                exeConfig.AppSettings.Settings.Remove("SageDataPath");
+                exeConfig.AppSettings.Settings.Add("SageDataPath", configData?.SageDataPath ?? "");
+                exeConfig.Save();
+                ConfigurationManager.RefreshSection("appSettings");
                 // Download folder
                 EzVariables.G_DownloadFloder = configData?.DownloadFloder ?? "";
             }
