@@ -24,6 +24,10 @@ namespace Sage50.Data.Implementation
                 var doLogin = ConnectToSage(userName, pass);
                 result.HasData = doLogin;
                 result.Data = doLogin;
+                if (!doLogin)
+                {
+                    result.FailMessage = "Unable to connect to Sage";
+                }
             }
             catch (Exception ex)
             {
