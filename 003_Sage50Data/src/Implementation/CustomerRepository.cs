@@ -310,6 +310,7 @@ namespace Sage50.Data.Implementation
                             TownCity = (string)SDOHelper.Read(sagerecord, "DEL_ADDRESS_5")
                         };
                         cusRes.Data = cus;
+                        cusRes.HasData = true;
 
                     }
                     else
