@@ -7,21 +7,31 @@ using System.Windows.Forms;
 namespace garnoLix.Tests
 {
     /// <summary>
-    /// The program's StartUpForm, run on its own thread and listening on a free loopback port.
+    /// The program's StartUpForm on a free loopback port, run in an application domain of its own as in
+    /// its own process: under Mono, System.Web's HttpUtility takes over the domain's appSettings.
     /// </summary>
     public sealed class Listener : IDisposable
     {
-        private readonly Thread thread;
-        private StartUpForm form;
+        private static Thread thread;
+        private static StartUpForm form;
+        private readonly AppDomain domain = AppDomain.CreateDomain("garnoLix", null, AppDomain.CurrentDomain.SetupInformation);
 
         public Listener()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            EzVariables.G_SysPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Address = $"http://localhost:{EzVariables.G_SysPort}";
+            Address = $"http://localhost:{port}";
+            domain.SetData("port", port);
+            domain.DoCallBack(Start);
+        }
 
+        public string Address { get; }
+
+        private static void Start()
+        {
+            EzVariables.G_SysPort = (int)AppDomain.CurrentDomain.GetData("port");
             var shown = new ManualResetEventSlim();
             thread = new Thread(() =>
             {
@@ -31,15 +41,22 @@ namespace garnoLix.Tests
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            shown.Wait(TimeSpan.FromSeconds(30));
+            if (!shown.Wait(TimeSpan.FromSeconds(30)))
+            {
+                throw new TimeoutException("StartUpForm did not come up");
+            }
         }
 
-        public string Address { get; }
-
-        public void Dispose()
+        private static void Stop()
         {
             form.Invoke((Action)form.Close);
             thread.Join();
+        }
+
+        public void Dispose()
+        {
+            domain.DoCallBack(Stop);
+            AppDomain.Unload(domain);
         }
     }
 }
