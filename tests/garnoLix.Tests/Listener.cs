@@ -33,17 +33,26 @@ namespace garnoLix.Tests
         {
             EzVariables.G_SysPort = (int)AppDomain.CurrentDomain.GetData("port");
             var shown = new ManualResetEventSlim();
+            Exception failure = null;
             thread = new Thread(() =>
             {
-                form = new StartUpForm();
-                form.Shown += (sender, e) => shown.Set();
-                Application.Run(form);
+                try
+                {
+                    form = new StartUpForm();
+                    form.Shown += (sender, e) => shown.Set();
+                    Application.Run(form);
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    shown.Set();
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            if (!shown.Wait(TimeSpan.FromSeconds(30)))
+            if (!shown.Wait(TimeSpan.FromSeconds(30)) || failure != null)
             {
-                throw new TimeoutException("StartUpForm did not come up");
+                throw new InvalidOperationException("StartUpForm did not come up", failure);
             }
         }
 
