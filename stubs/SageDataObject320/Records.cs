@@ -64,8 +64,8 @@ namespace SageDataObject320
         /// </summary>
         protected bool MoveTo(string field, object value)
         {
-            object wanted = SageDataObject320.Fields.ConvertTo(field, value);
-            int index = Rows.FindIndex(r => Equals(SageDataObject320.Fields.Get(r, field.ToUpperInvariant()), wanted));
+            object wanted = Fields.ConvertTo(field, value);
+            int index = Rows.FindIndex(r => Equals(Fields.Get(r, field.ToUpperInvariant()), wanted));
             return index >= 0 && MoveTo(index);
         }
 
@@ -129,7 +129,7 @@ namespace SageDataObject320
             get
             {
                 object account = Fields["ACCOUNT_REF"].Value;
-                return new HeaderData(WorkSpace, r => Equals(SageDataObject320.Fields.Get(r, "ACCOUNT_REF"), account));
+                return new HeaderData(WorkSpace, r => Equals(Fields.Get(r, "ACCOUNT_REF"), account));
             }
         }
 
@@ -225,7 +225,7 @@ namespace SageDataObject320
         public override bool Remove()
         {
             object number = Fields["INVOICE_NUMBER"].Value;
-            WorkSpace.Table("InvoiceItem").RemoveAll(r => Equals(SageDataObject320.Fields.Get(r, "INVOICE_NUMBER"), number));
+            WorkSpace.Table("InvoiceItem").RemoveAll(r => Equals(Fields.Get(r, "INVOICE_NUMBER"), number));
             return base.Remove();
         }
     }
@@ -241,7 +241,7 @@ namespace SageDataObject320
         /// </summary>
         public bool Read(int number)
         {
-            Row row = WorkSpace.Table("HeaderData").FirstOrDefault(r => Equals(SageDataObject320.Fields.Get(r, "UNIQUE_REF"), number));
+            Row row = WorkSpace.Table("HeaderData").FirstOrDefault(r => Equals(Fields.Get(r, "UNIQUE_REF"), number));
             return row != null && Load(row);
         }
 
@@ -253,7 +253,7 @@ namespace SageDataObject320
             get
             {
                 object number = Fields["UNIQUE_REF"].Value;
-                var splits = new SplitData(WorkSpace, r => Equals(SageDataObject320.Fields.Get(r, "HEADER_NUMBER"), number));
+                var splits = new SplitData(WorkSpace, r => Equals(Fields.Get(r, "HEADER_NUMBER"), number));
                 splits.MoveFirst();
                 return splits;
             }

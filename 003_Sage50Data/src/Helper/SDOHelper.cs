@@ -23,7 +23,8 @@ namespace Sage50.Data.Helper
                                 null)).Item(ref ofName).Value = value;
         }
         /// <summary>
-        /// Returns the raw field value as an object; callers convert it with Convert.To* or a cast.
+        /// Returns the raw field value as dynamic; callers convert it with Convert.To*, a cast or an
+        /// assignment, which converts at run time.
         /// </summary>
         public static dynamic Read(Object oObject, String fname)
         {
