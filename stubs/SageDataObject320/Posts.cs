@@ -70,7 +70,7 @@ namespace SageDataObject320
             {
                 number = GetNextNumber();
             }
-            else if (workSpace.Table("InvoiceRecord").Any(r => Equals(Fields.Get(r, "INVOICE_NUMBER"), number)))
+            else if (workSpace.Find("InvoiceRecord", "INVOICE_NUMBER", number) != null)
             {
                 return false;
             }
@@ -155,7 +155,7 @@ namespace SageDataObject320
 
         private Row Split(int number)
         {
-            return workSpace.Table("SplitData").FirstOrDefault(r => Equals(Fields.Get(r, "SPLIT_NUMBER"), number));
+            return workSpace.Find("SplitData", "SPLIT_NUMBER", number);
         }
     }
 }

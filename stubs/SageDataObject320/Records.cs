@@ -241,7 +241,7 @@ namespace SageDataObject320
         /// </summary>
         public bool Read(int number)
         {
-            Row row = WorkSpace.Table("HeaderData").FirstOrDefault(r => Equals(Fields.Get(r, "UNIQUE_REF"), number));
+            Row row = WorkSpace.Find("HeaderData", "UNIQUE_REF", number);
             return row != null && Load(row);
         }
 

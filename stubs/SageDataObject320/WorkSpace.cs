@@ -82,6 +82,14 @@ namespace SageDataObject320
         }
 
         /// <summary>
+        /// The table's first row whose field holds the value, or null.
+        /// </summary>
+        internal Row Find(string table, string field, object value)
+        {
+            return Table(table).FirstOrDefault(r => Equals(Fields.Get(r, field), value));
+        }
+
+        /// <summary>
         /// One more than the highest number in the table's field, so 1 for an empty table.
         /// </summary>
         internal int NextNumber(string table, string field)
