@@ -32,10 +32,6 @@ namespace garnoLix
                 return;
             }
 
-            // To customize application configuration such as set high DPI settings or default font,
-            // see https://aka.ms/applicationconfiguration.
-            ApplicationConfiguration.Initialize();
-
             // Read EzConfig.json
             string configFilePath = "EzConfig.json";
             // Without the file, both settings keep their prior values.
@@ -52,6 +48,10 @@ namespace garnoLix
                 // Download folder
                 EzVariables.G_DownloadFloder = configData?.DownloadFloder ?? "";
             }
+
+            // To customize application configuration such as set high DPI settings or default font,
+            // see https://aka.ms/applicationconfiguration.
+            ApplicationConfiguration.Initialize();
 
             // Run the application
             try
