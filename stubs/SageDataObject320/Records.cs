@@ -90,12 +90,17 @@ namespace SageDataObject320
         }
 
         /// <summary>
-        /// Saves the fields into the current row, or as a new row after AddNew.
+        /// Saves the fields into the current row, or as a new row after AddNew; a new row whose key is
+        /// in use is refused.
         /// </summary>
         public bool Update()
         {
             if (current == null)
             {
+                if (WorkSpace.Find(table, key, Fields.Get(Fields.Values, key)) != null)
+                {
+                    return false;
+                }
                 current = new Row();
                 WorkSpace.Table(table).Add(current);
             }

@@ -70,13 +70,14 @@ namespace garnoLix.Tests
         }
 
         [Fact]
-        public void CreatedNominalCodeIsListed()
+        public void CreatedNominalCodeIsListedOnce()
         {
             var business = new NominalCodeBusiness();
 
             Assert.True(business.CreateNominalCode(new NominalCode { SACODE = "4100", SANAME = "Sales Type C" }, User, Pass).Data);
+            Assert.False(business.CreateNominalCode(new NominalCode { SACODE = "4100", SANAME = "Duplicate" }, User, Pass).Data);
 
-            Assert.Contains(business.GetActiveNominalCodes(User, Pass).PagedOutput, n => n.SACODE == "4100" && n.SANAME == "Sales Type C");
+            Assert.Equal("Sales Type C", Assert.Single(business.GetActiveNominalCodes(User, Pass).PagedOutput, n => n.SACODE == "4100").SANAME);
         }
 
         [Fact]
