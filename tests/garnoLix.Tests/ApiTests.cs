@@ -22,28 +22,15 @@ namespace garnoLix.Tests
             this.listener = listener;
         }
 
-        private HttpResponseMessage Post(string path, string body = "", string user = User, string pass = Pass)
-        {
-            var encrypt = new EncryptDecrypt();
-            var request = new HttpRequestMessage(HttpMethod.Post, listener.Address + path) { Content = new StringContent(body) };
-            bool login = path == "/api/Login";
-            request.Headers.Add("susr", login ? user : encrypt.Encrypt(user));
-            request.Headers.Add("scre", login ? pass : encrypt.Encrypt(pass));
-            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
-            {
-                return client.SendAsync(request).Result;
-            }
-        }
-
         private string Send(string path, string body = "", string user = User, string pass = Pass)
         {
-            return Post(path, body, user, pass).Content.ReadAsStringAsync().Result;
+            return Post(listener.Address, path, body, user, pass).Content.ReadAsStringAsync().Result;
         }
 
         [Fact]
         public void OtherPathAnswersOk()
         {
-            var response = Post("/");
+            var response = Post(listener.Address, "/");
 
             Assert.Equal("{\"status\":\"OK\"}", response.Content.ReadAsStringAsync().Result);
             Assert.Equal("*", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
@@ -68,7 +55,7 @@ namespace garnoLix.Tests
         [Fact]
         public void LoginRefusesAWrongPassword()
         {
-            var response = Post("/api/Login", pass: "wrong");
+            var response = Post(listener.Address, "/api/Login", pass: "wrong");
 
             Assert.True(response.IsSuccessStatusCode);
             Assert.Equal("Unable to connect to Sage", response.Content.ReadAsStringAsync().Result);

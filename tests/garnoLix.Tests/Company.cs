@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using Sage50.Entities;
 using Xunit;
 
@@ -21,6 +22,22 @@ namespace garnoLix.Tests
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Directory.CreateDirectory("Company");
             File.Copy(Path.Combine("SampleCompany", "company.json"), Path.Combine("Company", "company.json"), true);
+        }
+
+        /// <summary>
+        /// Sends a POST to the program with a user's credentials, as its web client does.
+        /// </summary>
+        protected static HttpResponseMessage Post(string address, string path, string body = "", string user = User, string pass = Pass)
+        {
+            var encrypt = new EncryptDecrypt();
+            var request = new HttpRequestMessage(HttpMethod.Post, address + path) { Content = new StringContent(body) };
+            bool login = path == "/api/Login";
+            request.Headers.Add("susr", login ? user : encrypt.Encrypt(user));
+            request.Headers.Add("scre", login ? pass : encrypt.Encrypt(pass));
+            using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+            {
+                return client.SendAsync(request).Result;
+            }
         }
 
         /// <summary>

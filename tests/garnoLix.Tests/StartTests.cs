@@ -10,7 +10,7 @@ namespace garnoLix.Tests
     /// <summary>
     /// The program as a user starts it: garnoLix.exe in a folder of its own, on http://localhost:9001/.
     /// </summary>
-    public class StartTests
+    public class StartTests : Company
     {
         [Fact]
         public void StartUsesTheDataPathOfEzConfig()
@@ -41,12 +41,7 @@ namespace garnoLix.Tests
                         Assert.False(program.HasExited || wait == 60, "garnoLix.exe did not answer on port 9001");
                         Thread.Sleep(1000);
                     }
-                    var encrypt = new EncryptDecrypt();
-                    var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost:9001/api/NominalCode") { Content = new StringContent("") };
-                    request.Headers.Add("susr", encrypt.Encrypt("MANAGER"));
-                    request.Headers.Add("scre", encrypt.Encrypt("sample"));
-
-                    Assert.Contains("\"SACODE\":\"4000\"", client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+                    Assert.Contains("\"SACODE\":\"4000\"", Post("http://localhost:9001", "/api/NominalCode").Content.ReadAsStringAsync().Result);
                 }
                 finally
                 {
