@@ -194,7 +194,7 @@ namespace garnoLix
             catch (Exception ex)
             {
                 response.StatusCode = 500;
-                string responseString = "{\"error\":\"" + ex.Message + "\"}";
+                string responseString = "{\"error\":" + JsonConvert.SerializeObject(ex.Message) + "}";
                 byte[] buffer = Encoding.UTF8.GetBytes(responseString);
                 response.ContentType = "application/json";
                 response.ContentLength64 = buffer.Length;
@@ -206,6 +206,9 @@ namespace garnoLix
         private void _getCredentials(HttpListenerRequest request)
         {
             bool gotCreds = false;
+            // A request without the headers must not act with the previous caller's credentials.
+            _userName = string.Empty;
+            _pass = string.Empty;
             var headers = request.Headers;
             if (headers != null && headers.Count > 0)
             {

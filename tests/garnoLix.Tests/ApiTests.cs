@@ -112,6 +112,12 @@ namespace garnoLix.Tests
 
             Assert.Equal(new[] { "1100", "1200", "2200", "4000", "4001" }, codes.Select(c => (string)c["SACODE"]));
             Assert.Equal("Bank Current Account", (string)codes[1]["SANAME"]);
+            using (var client = new HttpClient())
+            {
+                // A request without credentials, after one with them, reads nothing.
+                var anonymous = client.PostAsync(listener.Address + "/api/NominalCode", new StringContent("")).Result;
+                Assert.Equal(JTokenType.Null, JObject.Parse(anonymous.Content.ReadAsStringAsync().Result)["PagedOutput"].Type);
+            }
         }
 
         [Fact]
