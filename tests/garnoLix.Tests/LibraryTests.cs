@@ -22,14 +22,22 @@ namespace garnoLix.Tests
         public void CreateCustomersReportsEachRecord()
         {
             var broken = new SageCustomer { CustomerRef = "BAD001", CustomerName = "No address" };
-            var result = new CustomerBusiness().CreateCustomers(new List<SageCustomer> { Customer("NEW001"), broken }, User, Pass);
+            var customer = Customer("NEW001");
+            customer.RegisteredAddress.TownCity = "Leeds";
+            customer.RegisteredAddress.Country = "United Kingdom";
+            var result = new CustomerBusiness().CreateCustomers(new List<SageCustomer> { customer, broken }, User, Pass);
 
             var created = result.PagedOutput.First();
             Assert.True(created.Success);
             Assert.Null(created.SageFailMessage);
             Assert.False(broken.Success);
             Assert.NotNull(broken.SageFailMessage);
-            Assert.Contains(new CustomerBusiness().GetActiveCustomers(User, Pass).PagedOutput, c => c.CustomerRef == "NEW001");
+            var listed = new CustomerBusiness().GetActiveCustomers(User, Pass);
+            Assert.True(listed.HasData);
+            Assert.Contains(listed.PagedOutput, c => c.CustomerRef == "NEW001");
+            Assert.False(new CustomerBusiness().GetActiveCustomers(User, "wrong").HasData);
+            var read = new CustomerBusiness().GetCustomer("NEW001", User, Pass).Data.RegisteredAddress;
+            Assert.Equal(("Leeds", "United Kingdom"), (read.TownCity, read.Country));
         }
 
         [Fact]
@@ -40,10 +48,13 @@ namespace garnoLix.Tests
             invoice.PostInvoice = true;
             new InvoiceBusiness().CreateInvoice(invoice, User, Pass);
 
-            var balances = new CustomerBusiness().GetActiveCustomersWithBalance(User, Pass).PagedOutput.ToDictionary(c => c.CustomerRef, c => c.CurrentBalance);
+            var listed = new CustomerBusiness().GetActiveCustomersWithBalance(User, Pass);
+            var balances = listed.PagedOutput.ToDictionary(c => c.CustomerRef, c => c.CurrentBalance);
 
             Assert.Equal(60m, balances["XYZ002"]);
             Assert.Equal(0m, balances["ABC001"]);
+            Assert.True(listed.HasData);
+            Assert.False(new CustomerBusiness().GetActiveCustomersWithBalance(User, "wrong").HasData);
         }
 
         [Fact]
@@ -51,7 +62,8 @@ namespace garnoLix.Tests
         {
             var business = new CustomerBusiness();
 
-            Assert.True(business.DeleteCustomer("XYZ002", User, Pass).Data);
+            var deleted = business.DeleteCustomer("XYZ002", User, Pass);
+            Assert.True(deleted.HasData && deleted.Data);
             Assert.False(business.DeleteCustomer("ABC001", User, Pass).Data);
 
             Assert.Equal(new[] { "ABC001" }, business.GetActiveCustomers(User, Pass).PagedOutput.Select(c => c.CustomerRef));

@@ -251,14 +251,14 @@ namespace Sage50.Data.Implementation
                     sagerecord = null;
 
                     pagedResult.PagedOutput = customers;
+                    pagedResult.HasData = true;
 
                     DisconnectSage();
                 }
                 else
                 {
-                    // When the connection fails, HasData is true and the output is null. Callers
-                    // need to check PagedOutput for null and not rely on HasData alone.
-                    pagedResult.HasData = true;
+                    // When the connection fails, HasData is false and the output is null.
+                    pagedResult.HasData = false;
                     pagedResult.PagedOutput = null;
 
                 }
@@ -268,6 +268,7 @@ namespace Sage50.Data.Implementation
                 pagedResult.HasData = false;
                 pagedResult.PagedOutput = null;
                 pagedResult.Error = ex;
+                DisconnectSage();
             }
             return pagedResult;
 
@@ -305,9 +306,9 @@ namespace Sage50.Data.Implementation
                         {
                             Address1 = (string)SDOHelper.Read(sagerecord, "ADDRESS_1"),
                             Address2 = (string)SDOHelper.Read(sagerecord, "ADDRESS_2"),
-                            Country = (string)SDOHelper.Read(sagerecord, "ADDRESS_3"),
+                            Country = (string)SDOHelper.Read(sagerecord, "ADDRESS_5"),
                             County = (string)SDOHelper.Read(sagerecord, "ADDRESS_4"),
-                            TownCity = (string)SDOHelper.Read(sagerecord, "DEL_ADDRESS_5")
+                            TownCity = (string)SDOHelper.Read(sagerecord, "ADDRESS_3")
                         };
                         cusRes.Data = cus;
                         cusRes.HasData = true;
@@ -328,9 +329,10 @@ namespace Sage50.Data.Implementation
             }
             catch (Exception ex)
             {
-                // Errors are only written to the console. The caller sees HasData false with no
-                // Error or FailMessage set.
+                // The caller sees HasData false with the Error and its message.
                 cusRes.HasData = false;
+                cusRes.Error = ex;
+                cusRes.FailMessage = ex.Message;
                 Console.WriteLine(ex.Message);
                 DisconnectSage();
             }
@@ -358,6 +360,7 @@ namespace Sage50.Data.Implementation
                         // result of Remove().
                         if (sagerecord.CanRemove())
                         {
+                            cusRes.HasData = true;
                             cusRes.Data = sagerecord.Remove();
                         }
                         else
@@ -381,6 +384,8 @@ namespace Sage50.Data.Implementation
             catch (Exception ex)
             {
                 cusRes.HasData = false;
+                cusRes.Error = ex;
+                cusRes.FailMessage = ex.Message;
                 Console.WriteLine(ex.Message);
                 DisconnectSage();
             }
@@ -389,9 +394,9 @@ namespace Sage50.Data.Implementation
 
 
         /// <summary>
-        /// Edits the record when both Find and Edit succeed. Otherwise it falls through to
-        /// CreateCustomer, which connects again on its own. CreateCustomer and UpdateCustomer call
-        /// each other, so the path taken depends on whether Find succeeds.
+        /// Edits the record when both Find and Edit succeed. A found record that Edit refuses, one
+        /// locked by another user say, is reported as a failure. When Find fails it falls through to
+        /// CreateCustomer, which connects again on its own.
         /// </summary>
         public IResult<string> UpdateCustomer(SageCustomer data, string userName, string pass)
         {
@@ -404,9 +409,10 @@ namespace Sage50.Data.Implementation
 
                     sagerecord.MoveFirst();
                     sagerecord.Fields.Item("ACCOUNT_REF").Value = data.CustomerRef;
-                    // If Find succeeds but Edit() fails, the customer is passed on to
-                    // CreateCustomer. There, Find succeeds again and control comes back here.
-                    if (sagerecord.Find(true) && sagerecord.Edit())
+                    // If Find succeeds but Edit() fails, the customer is not passed on to
+                    // CreateCustomer: there Find would succeed again and send it back here.
+                    var isFound = sagerecord.Find(true);
+                    if (isFound && sagerecord.Edit())
                     {
                         var addres = data.RegisteredAddress.Address1;
                         var addres2 = data.RegisteredAddress.Address2;
@@ -470,6 +476,11 @@ namespace Sage50.Data.Implementation
                         {
                             sageCusstRes.FailMessage = "Unable to update customer";
                         }
+                        DisconnectSage();
+                    }
+                    else if (isFound)
+                    {
+                        sageCusstRes.FailMessage = "Unable to update customer";
                         DisconnectSage();
                     }
                     else
@@ -549,12 +560,13 @@ namespace Sage50.Data.Implementation
                     sagerecord = null;
 
                     pagedResult.PagedOutput = customers;
+                    pagedResult.HasData = true;
 
                     DisconnectSage();
                 }
                 else
                 {
-                    pagedResult.HasData = true;
+                    pagedResult.HasData = false;
                     pagedResult.PagedOutput = null;
 
                 }
@@ -562,10 +574,11 @@ namespace Sage50.Data.Implementation
             catch (Exception ex)
             {
                 // If any record throws, the partly built list is thrown away and PagedOutput is
-                // null. The connection is not closed on this path.
+                // null. The connection is closed on this path too.
                 pagedResult.HasData = false;
                 pagedResult.PagedOutput = null;
                 pagedResult.Error = ex;
+                DisconnectSage();
             }
             return pagedResult;
         }
