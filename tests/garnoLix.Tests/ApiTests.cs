@@ -185,6 +185,14 @@ namespace garnoLix.Tests
             var splits = Saved()["SplitData"].Where(s => (int)s["HEADER_NUMBER"] == 3).ToList();
             Assert.NotEmpty(splits);
             Assert.All(splits, s => Assert.Equal((double)s["NET_AMOUNT"] + (double)s["TAX_AMOUNT"], (double)s["AMOUNT_PAID"]));
+
+            // A receipt of 30 against a second invoice of 60 pays 30 of it.
+            Json("/api/Invoice", invoice);
+            payment.Lines[0].NetTotal = 25;
+            payment.Lines[0].TaxAmount = 5;
+            payment.PaymentAllocations[0].RefGUID = "5";
+            Assert.Equal("6", (string)Json("/api/AllocatedPayment", payment)["Data"]);
+            Assert.Equal(new[] { 30.0, 30.0 }, Saved()["SplitData"].Where(s => (int)s["HEADER_NUMBER"] >= 5).Select(s => (double)s["AMOUNT_PAID"]));
         }
 
         [Fact]

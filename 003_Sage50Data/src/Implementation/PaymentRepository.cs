@@ -101,8 +101,8 @@ namespace Sage50.Data.Implementation
         }
 
         /// <summary>
-        /// Posts the receipt like CreatePaymentOnAccount, then allocates it against every
-        /// outstanding split of each listed invoice.
+        /// Posts the receipt like CreatePaymentOnAccount, then allocates it against the
+        /// outstanding splits of each listed invoice, in turn, until the receipt is used up.
         /// </summary>
         public IResult<string> CreateAllocatedPayment(Sage50APITransaction data, string userName, string pass)
         {
@@ -158,6 +158,8 @@ namespace Sage50.Data.Implementation
                             // The receipt's first split is the source that every allocation draws
                             // from, so it is captured before the header is moved to an invoice.
                             firstSplitLineNumber = (int)SDOHelper.Read(header, "FIRST_SPLIT");
+                            // What the receipt has left to allocate, starting from its whole amount.
+                            double remaining = (double)SDOHelper.Read(header, "NET_AMOUNT") + (double)SDOHelper.Read(header, "TAX_AMOUNT");
                            
                             foreach (Sage50APIAllocations allocation in data.PaymentAllocations)
                             {
@@ -174,20 +176,23 @@ namespace Sage50.Data.Implementation
                                     {
                                         double amount = 0;
                                         // The outstanding balance of one invoice split is net plus
-                                        // tax minus what is already paid, e.g. 100 + 20 - 50 = 70.
-                                        // Fully paid or credit splits give zero or less and are
-                                        // skipped.
-                                        amount = (double)SDOHelper.Read(split, "NET_AMOUNT") + (double)SDOHelper.Read(split, "TAX_AMOUNT") - (double)SDOHelper.Read(split, "AMOUNT_PAID");
+                                        // tax minus what is already paid, e.g. 100 + 20 - 50 = 70,
+                                        // and no more than the receipt has left. Fully paid or
+                                        // credit splits, or a used-up receipt, give zero or less and
+                                        // are skipped.
+                                        amount = Math.Min((double)SDOHelper.Read(split, "NET_AMOUNT") + (double)SDOHelper.Read(split, "TAX_AMOUNT") - (double)SDOHelper.Read(split, "AMOUNT_PAID"), remaining);
                                         if (amount > 0)
                                         {
-                                            // Each split is allocated its whole outstanding
-                                            // balance, whatever the receipt amount. A refused
-                                            // allocation only sets FailMessage; the loop goes on
-                                            // and the result still reports success with the new
-                                            // reference.
+                                            // A refused allocation sets FailMessage and the loop
+                                            // goes on; the result then keeps the new reference but
+                                            // reports no success.
                                             if (!transaction.AllocatePayment(split.RecordNumber, firstSplitLineNumber, (double)amount, DateTime.Now))
                                             {
                                                 result.FailMessage = "Unable to allocated payment for Invoice";
+                                            }
+                                            else
+                                            {
+                                                remaining -= amount;
                                             }
                                         }
                                     }
@@ -198,7 +203,7 @@ namespace Sage50.Data.Implementation
                             result.Data = Convert.ToString(refNumber);
 
 
-                            result.HasData = true;
+                            result.HasData = result.FailMessage == null;
                         }
                         else
                         {
