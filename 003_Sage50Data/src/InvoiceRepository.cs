@@ -192,6 +192,7 @@ namespace Sage50.Data
                         result.HasData = true;
                         result.Data = dataSource.Remove();
                     }
+                    DisconnectSage();
                 }
             }
             catch (Exception ex)
@@ -199,6 +200,7 @@ namespace Sage50.Data
                 result.HasData = false;
                 result.Data = false;
                 result.Error = ex;
+                DisconnectSage();
             }
             return result;
         }
@@ -291,9 +293,9 @@ namespace Sage50.Data
                             // The line text here is LineItemText, while invoices use
                             // LineItemExtras.
                             dInvItemL.Text = line.LineItemText;
-                            // The cast drops any fractional part, so 2.7 becomes 2. Invoices pass
-                            // the quantity unchanged.
-                            SDOHelper.Write(dInvItemL, "QTY_ORDER", (int)line.Quantity);
+                            // The quantity is passed unchanged, as on invoices, so it matches the
+                            // net and tax amounts.
+                            SDOHelper.Write(dInvItemL, "QTY_ORDER", line.Quantity);
                             SDOHelper.Write(dInvItemL, "DESCRIPTION", line.LineItemText);
                             SDOHelper.Write(dInvItemL, "UNIT_PRICE", (double)line.UnitPrice);
                             SDOHelper.Write(dInvItemL, "SERVICE_ITEM_LINES", line.LineItemNumber);
@@ -331,11 +333,14 @@ namespace Sage50.Data
                 else
                 {
                     result.HasData = false;
+                    result.FailMessage = "Unable to connect to Sage";
                 }
             }
             catch (Exception ex)
             {
                 result.HasData = false;
+                result.Error = ex;
+                result.FailMessage = ex.Message;
                 Console.WriteLine(ex.Message);
                 // Disconnects first, because DeleteInvoice opens its own connection.
                 DisconnectSage();

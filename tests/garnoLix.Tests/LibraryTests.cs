@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sage50.Business.Implementation;
+using Sage50.Data;
 using Sage50.Entities;
 using Xunit;
 
@@ -72,13 +73,15 @@ namespace garnoLix.Tests
         [Fact]
         public void DeletedInvoiceIsGone()
         {
-            var business = new InvoiceBusiness();
+            var repository = new InvoiceRepository();
+            var business = new InvoiceBusiness(repository);
             int number = Convert.ToInt32(business.CreateInvoice(Transaction("ABC001", DateTime.Today), User, Pass).Data);
 
             var deleted = business.DeleteInvoice(number, User, Pass);
 
             Assert.True(deleted.HasData && deleted.Data);
             Assert.False(business.DeleteInvoice(number, User, Pass).HasData);
+            Assert.False(repository.isSageConnected);
         }
 
         [Fact]
