@@ -42,12 +42,13 @@ namespace Sage50.Data.Implementation
         public IResult<bool> CheckConnection()
         {
             var result = new Result<bool>();
+            WorkSpace SDOws = null;
             try
             {
                 // Uses the credentials from app settings, not the caller's, so this checks the
                 // configured data path rather than a user login.
                 SDOEngine SDORes = new SDOEngine();
-                WorkSpace SDOws = (WorkSpace)SDORes.Workspaces.Add("Example");
+                SDOws = (WorkSpace)SDORes.Workspaces.Add("Example");
                 var path = ConfigurationManager.AppSettings["sageDataPath"]; //The path to your data must point to the data folder
                 var sageUN = ConfigurationManager.AppSettings["SageUser"];
                 var sagePW = ConfigurationManager.AppSettings["SagePass"];
@@ -61,8 +62,7 @@ namespace Sage50.Data.Implementation
                     result.HasData = strCurrency != null;
                     result.Data = strCurrency != null;
                 }
-                // Not reached when an earlier call throws, so a failed lookup leaves the workspace
-                // connected.
+                // Not reached when an earlier call throws; the catch then disconnects.
                 SDOws.Disconnect();
             }
             catch (Exception ex)
@@ -71,6 +71,7 @@ namespace Sage50.Data.Implementation
                 result.Data = false;
                 result.Error = ex;
                 result.FailMessage = ex.Message;
+                SDOws?.Disconnect();
             }
             return result;
         }

@@ -61,8 +61,8 @@ namespace Sage50.Data.Implementation
         }
 
         /// <summary>
-        /// Adds one nominal account; any exception is swallowed and reported only as false, with no
-        /// error or message kept.
+        /// Adds one nominal account; any exception is reported as false, with the error and its
+        /// message kept.
         /// </summary>
         public IResult<bool> CreateNominalCode(NominalCode data, string userName, string pass)
         {
@@ -85,8 +85,7 @@ namespace Sage50.Data.Implementation
                         result.HasData = false;
                         result.Data = false;
                     }
-                    // Skipped if an assignment or Update throws, since the catch does not
-                    // disconnect.
+                    // Skipped if an assignment or Update throws; the catch then disconnects.
                     DisconnectSage();
                 }
                 else
@@ -95,10 +94,13 @@ namespace Sage50.Data.Implementation
                     result.Data = false;
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 result.HasData = false;
                 result.Data = false;
+                result.Error = ex;
+                result.FailMessage = ex.Message;
+                DisconnectSage();
             }
             return result;
         }
