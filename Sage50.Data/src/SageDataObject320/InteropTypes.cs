@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 namespace SageDataObject320
 {
-    // INTERFACE: IWorkSpace
     [ComImport]
     [Guid("7075CC64-F056-11D0-A34B-000000000000")]
     [TypeIdentifier]
@@ -30,7 +29,6 @@ namespace SageDataObject320
         void Disconnect();
     }
 
-    // ENUM: InvoiceType
     [TypeIdentifier("512e1945-a3f6-4a6f-bd1c-753e02972a66", "SageDataObject320.InvoiceType")]
     public enum InvoiceType
     {
