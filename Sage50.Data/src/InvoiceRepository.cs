@@ -289,25 +289,25 @@ namespace Sage50.Data
                         // With no lines, the credit note is saved with a header only.
                         foreach (var line in data.Lines)
                         {
-                            InvoiceItem dInvItemL = (InvoiceItem)SDOHelper.Add(invoiceSdo.Items);
+                            InvoiceItem dataItem = (InvoiceItem)SDOHelper.Add(invoiceSdo.Items);
                             // The line text here is LineItemText, while invoices use
                             // LineItemExtras.
-                            dInvItemL.Text = line.LineItemText;
+                            dataItem.Text = line.LineItemText;
                             // The quantity is passed unchanged, as on invoices, so it matches the
                             // net and tax amounts.
-                            SDOHelper.Write(dInvItemL, "QTY_ORDER", line.Quantity);
-                            SDOHelper.Write(dInvItemL, "DESCRIPTION", line.LineItemText);
-                            SDOHelper.Write(dInvItemL, "UNIT_PRICE", (double)line.UnitPrice);
-                            SDOHelper.Write(dInvItemL, "SERVICE_ITEM_LINES", line.LineItemNumber);
-                            SDOHelper.Write(dInvItemL, "NET_AMOUNT", (double)line.NetTotal);
-                            SDOHelper.Write(dInvItemL, "FULL_NET_AMOUNT", (double)line.NetTotal);
-                            SDOHelper.Write(dInvItemL, "NOMINAL_CODE", line.NominalCode);
+                            SDOHelper.Write(dataItem, "QTY_ORDER", line.Quantity);
+                            SDOHelper.Write(dataItem, "DESCRIPTION", line.LineItemText);
+                            SDOHelper.Write(dataItem, "UNIT_PRICE", (double)line.UnitPrice);
+                            SDOHelper.Write(dataItem, "SERVICE_ITEM_LINES", line.LineItemNumber);
+                            SDOHelper.Write(dataItem, "NET_AMOUNT", (double)line.NetTotal);
+                            SDOHelper.Write(dataItem, "FULL_NET_AMOUNT", (double)line.NetTotal);
+                            SDOHelper.Write(dataItem, "NOMINAL_CODE", line.NominalCode);
                             // Throws on a value that is not numeric or does not fit in a short.
                             // This happens before Update, so nothing is saved.
-                            SDOHelper.Write(dInvItemL, "TAX_CODE", Convert.ToInt16(line.TaxCode));
-                            SDOHelper.Write(dInvItemL, "TAX_FLAG", 1);
-                            SDOHelper.Write(dInvItemL, "TAX_RATE", (double)line.TaxRate);
-                            SDOHelper.Write(dInvItemL, "TAX_AMOUNT", (double)line.TaxAmount);
+                            SDOHelper.Write(dataItem, "TAX_CODE", Convert.ToInt16(line.TaxCode));
+                            SDOHelper.Write(dataItem, "TAX_FLAG", 1);
+                            SDOHelper.Write(dataItem, "TAX_RATE", (double)line.TaxRate);
+                            SDOHelper.Write(dataItem, "TAX_AMOUNT", (double)line.TaxAmount);
                         }
 
                         // Unlike CreateInvoice, GetNextNumber is not called before saving.

@@ -154,8 +154,8 @@ namespace garnoLix
                 }
                 else if (url.Contains("/api/TaxCode", StringComparison.OrdinalIgnoreCase))
                 {
-                    IPagedResult<Sage50TaxCode, int> nominalCodes = _taxCodeBusiness.GetTaxCodes(_userName, _pass);
-                    ReturnJsonResponseFromObj(response, nominalCodes);
+                    IPagedResult<Sage50TaxCode, int> taxCodes = _taxCodeBusiness.GetTaxCodes(_userName, _pass);
+                    ReturnJsonResponseFromObj(response, taxCodes);
                     request.InputStream.Close();
                 }
                 else if (url.Contains("/api/ModifyCustomer", StringComparison.OrdinalIgnoreCase))

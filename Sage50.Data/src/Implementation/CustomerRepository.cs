@@ -166,22 +166,22 @@ namespace Sage50.Data.Implementation
                             SDOHelper.Write(sagerecord, "TERMS", "30 Days");
                             if (!string.IsNullOrEmpty(data.CurrencyCode))
                             {
-                                CurrencyData currentrecord = (CurrencyData)SageWorkSpace.CreateObject("CurrencyData");
-                                currentrecord.MoveFirst();
+                                CurrencyData currencyRecord = (CurrencyData)SageWorkSpace.CreateObject("CurrencyData");
+                                currencyRecord.MoveFirst();
                                 // The currency is stored as the zero-based position of the
                                 // matching CODE in CurrencyData, cast to byte. If the code matches
                                 // the third entry, CURRENCY = 2. Setting i to Count() ends the
                                 // loop after the first match. If nothing matches, CURRENCY is not
                                 // written.
-                                for (int i = 0; i < currentrecord.Count(); i++)
+                                for (int i = 0; i < currencyRecord.Count(); i++)
                                 {
-                                    if (currentrecord.Fields.Item("CODE").Value == data.CurrencyCode)
+                                    if (currencyRecord.Fields.Item("CODE").Value == data.CurrencyCode)
                                     {
                                         SDOHelper.Write(sagerecord, "CURRENCY", (byte)i);
-                                        i = currentrecord.Count();
+                                        i = currencyRecord.Count();
                                     }
 
-                                    currentrecord.MoveNext();
+                                    currencyRecord.MoveNext();
                                 }
                             }
                             // Nothing is saved until Update() returns true. Writes made after
@@ -400,7 +400,7 @@ namespace Sage50.Data.Implementation
         /// </summary>
         public IResult<string> UpdateCustomer(SageCustomer data, string userName, string pass)
         {
-            Result<string> sageCusstRes = new Result<string>();
+            Result<string> sageResult = new Result<string>();
             if (ConnectSage(userName, pass))
             {
                 try
@@ -454,33 +454,33 @@ namespace Sage50.Data.Implementation
                         SDOHelper.Write(sagerecord, "TERMS", "30 Days");
                         if (!string.IsNullOrEmpty(data.CurrencyCode))
                         {
-                            CurrencyData currentrecord = (CurrencyData)SageWorkSpace.CreateObject("CurrencyData");
-                            currentrecord.MoveFirst();
-                            for (int i = 0; i < currentrecord.Count(); i++)
+                            CurrencyData currencyRecord = (CurrencyData)SageWorkSpace.CreateObject("CurrencyData");
+                            currencyRecord.MoveFirst();
+                            for (int i = 0; i < currencyRecord.Count(); i++)
                             {
-                                if (currentrecord.Fields.Item("CODE").Value == data.CurrencyCode)
+                                if (currencyRecord.Fields.Item("CODE").Value == data.CurrencyCode)
                                 {
                                     SDOHelper.Write(sagerecord, "CURRENCY", (byte)i);
-                                    i = currentrecord.Count();
+                                    i = currencyRecord.Count();
                                 }
 
-                                currentrecord.MoveNext();
+                                currencyRecord.MoveNext();
                             }
                         }
                         if (sagerecord.Update() == true)
                         {
-                            sageCusstRes.Data = data.CustomerRef;
-                            sageCusstRes.HasData = true;
+                            sageResult.Data = data.CustomerRef;
+                            sageResult.HasData = true;
                         }
                         else
                         {
-                            sageCusstRes.FailMessage = "Unable to update customer";
+                            sageResult.FailMessage = "Unable to update customer";
                         }
                         DisconnectSage();
                     }
                     else if (isFound)
                     {
-                        sageCusstRes.FailMessage = "Unable to update customer";
+                        sageResult.FailMessage = "Unable to update customer";
                         DisconnectSage();
                     }
                     else
@@ -489,31 +489,31 @@ namespace Sage50.Data.Implementation
                         // branch before CreateCustomer connects again.
                         var res= CreateCustomer(data, userName, pass);
 
-                        sageCusstRes.Data = res.Data;
-                        sageCusstRes.HasData = res.HasData;
-                        sageCusstRes.FailMessage = res.FailMessage;
+                        sageResult.Data = res.Data;
+                        sageResult.HasData = res.HasData;
+                        sageResult.FailMessage = res.FailMessage;
                     }
 
                   
                 }
                 catch (Exception ex)
                 {
-                    sageCusstRes.HasData = false;
-                    sageCusstRes.Data = null;
-                    sageCusstRes.Error = ex;
-                    sageCusstRes.FailMessage = ex.Message;
+                    sageResult.HasData = false;
+                    sageResult.Data = null;
+                    sageResult.Error = ex;
+                    sageResult.FailMessage = ex.Message;
 
                     DisconnectSage();
                 }
             }
             else
             {
-                sageCusstRes.HasData = false;
-                sageCusstRes.Data = null;
-                sageCusstRes.FailMessage = "Unable to connect sage";
+                sageResult.HasData = false;
+                sageResult.Data = null;
+                sageResult.FailMessage = "Unable to connect sage";
             }
 
-            return sageCusstRes;
+            return sageResult;
         }
 
 

@@ -47,18 +47,18 @@ namespace Sage50.Data.Implementation
             {
                 // Uses the credentials from app settings, not the caller's, so this checks the
                 // configured data path rather than a user login.
-                SDOEngine SDORes = new SDOEngine();
-                SDOws = (WorkSpace)SDORes.Workspaces.Add("Example");
+                SDOEngine sdoEngine = new SDOEngine();
+                SDOws = (WorkSpace)sdoEngine.Workspaces.Add("Example");
                 var path = ConfigurationManager.AppSettings["sageDataPath"]; //The path to your data must point to the data folder
                 var sageUN = ConfigurationManager.AppSettings["SageUser"];
                 var sagePW = ConfigurationManager.AppSettings["SagePass"];
                 SDOws.Connect(path, sageUN, sagePW, "SDO EXAMPLE");
-                CurrencyData CrencyData = (SageDataObject320.CurrencyData)SDOws.CreateObject("CurrencyData");
+                CurrencyData currencyData = (SageDataObject320.CurrencyData)SDOws.CreateObject("CurrencyData");
                 // If no GBP currency record is found, the result keeps its default values and no
                 // error is set.
-                if (CrencyData.FindFirst("CODE", "GBP"))
+                if (currencyData.FindFirst("CODE", "GBP"))
                 {
-                    var strCurrency = CrencyData.Fields["NAME"].Value;
+                    var strCurrency = currencyData.Fields["NAME"].Value;
                     result.HasData = strCurrency != null;
                     result.Data = strCurrency != null;
                 }

@@ -92,13 +92,13 @@ namespace Sage50.Data.Implementation
                                         while (isSplitOK)
                                         {
                                             Console.WriteLine("*Split*");
-                                            Sage50APIReceiptLine lines = new Sage50APIReceiptLine();
-                                            lines.NominalCode = Convert.ToString(SDOHelper.Read(mySplit, "NOMINAL_CODE"));
-                                            lines.TaxCode = Convert.ToString(SDOHelper.Read(mySplit, "TAX_CODE"));
-                                            lines.TaxValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "TAX_AMOUNT"));
-                                            lines.GrossValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "NET_AMOUNT"));
+                                            Sage50APIReceiptLine line = new Sage50APIReceiptLine();
+                                            line.NominalCode = Convert.ToString(SDOHelper.Read(mySplit, "NOMINAL_CODE"));
+                                            line.TaxCode = Convert.ToString(SDOHelper.Read(mySplit, "TAX_CODE"));
+                                            line.TaxValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "TAX_AMOUNT"));
+                                            line.GrossValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "NET_AMOUNT"));
 
-                                            receiptData.Lines.Add(lines);
+                                            receiptData.Lines.Add(line);
 
                                             isSplitOK = mySplit.MoveNext();
                                         }
@@ -200,13 +200,13 @@ namespace Sage50.Data.Implementation
                                     while (isSplitOK)
                                     {
                                         Console.WriteLine("*Split*");
-                                        Sage50APIReceiptLine lines = new Sage50APIReceiptLine();
-                                        lines.NominalCode = Convert.ToString(SDOHelper.Read(mySplit, "NOMINAL_CODE"));
-                                        lines.TaxCode = Convert.ToString(SDOHelper.Read(mySplit, "TAX_CODE"));
-                                        lines.TaxValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "TAX_AMOUNT"));
-                                        lines.GrossValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "NET_AMOUNT"));
+                                        Sage50APIReceiptLine line = new Sage50APIReceiptLine();
+                                        line.NominalCode = Convert.ToString(SDOHelper.Read(mySplit, "NOMINAL_CODE"));
+                                        line.TaxCode = Convert.ToString(SDOHelper.Read(mySplit, "TAX_CODE"));
+                                        line.TaxValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "TAX_AMOUNT"));
+                                        line.GrossValue = Convert.ToDecimal(SDOHelper.Read(mySplit, "NET_AMOUNT"));
 
-                                        receiptData.Lines.Add(lines);
+                                        receiptData.Lines.Add(line);
 
                                         isSplitOK = mySplit.MoveNext();
                                     }
