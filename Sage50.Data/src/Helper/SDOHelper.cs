@@ -14,7 +14,7 @@ namespace Sage50.Data.Helper
         /// </summary>
         public static void Write(Object oObject, String fname, Object value)
         {
-            Object ofName = (Object)fname;
+            Object ofName = fname;
             ((SageDataObject320.Fields)oObject.GetType().InvokeMember(
                                 "Fields",
                                 System.Reflection.BindingFlags.GetProperty,
@@ -28,7 +28,7 @@ namespace Sage50.Data.Helper
         /// </summary>
         public static dynamic Read(Object oObject, String fname)
         {
-            Object ofName = (Object)fname; return
+            Object ofName = fname; return
                         ((SageDataObject320.Fields)oObject.GetType().InvokeMember(
                                             "Fields",
                                             System.Reflection.BindingFlags.GetProperty,

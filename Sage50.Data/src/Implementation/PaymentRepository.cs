@@ -60,8 +60,7 @@ namespace Sage50.Data.Implementation
                             // UNIQUE_REF is read only after Update succeeds, because that is when
                             // the ledger assigns it; it becomes the reference returned to the
                             // caller.
-                            object refNumber = SDOHelper.Read(transaction.Header, "UNIQUE_REF");
-                            result.Data = Convert.ToString(refNumber);
+                            result.Data = Convert.ToString(SDOHelper.Read(transaction.Header, "UNIQUE_REF"));
 
                             result.HasData = true;
                         }
@@ -174,19 +173,18 @@ namespace Sage50.Data.Implementation
                                     // so a header with a single split is still allocated.
                                     do
                                     {
-                                        double amount = 0;
                                         // The outstanding balance of one invoice split is net plus
                                         // tax minus what is already paid, e.g. 100 + 20 - 50 = 70,
                                         // and no more than the receipt has left. Fully paid or
                                         // credit splits, or a used-up receipt, give zero or less and
                                         // are skipped.
-                                        amount = Math.Min((double)SDOHelper.Read(split, "NET_AMOUNT") + (double)SDOHelper.Read(split, "TAX_AMOUNT") - (double)SDOHelper.Read(split, "AMOUNT_PAID"), remaining);
+                                        double amount = Math.Min((double)SDOHelper.Read(split, "NET_AMOUNT") + (double)SDOHelper.Read(split, "TAX_AMOUNT") - (double)SDOHelper.Read(split, "AMOUNT_PAID"), remaining);
                                         if (amount > 0)
                                         {
                                             // A refused allocation sets FailMessage and the loop
                                             // goes on; the result then keeps the new reference but
                                             // reports no success.
-                                            if (!transaction.AllocatePayment(split.RecordNumber, firstSplitLineNumber, (double)amount, DateTime.Now))
+                                            if (!transaction.AllocatePayment(split.RecordNumber, firstSplitLineNumber, amount, DateTime.Now))
                                             {
                                                 result.FailMessage = "Unable to allocated payment for Invoice";
                                             }
